@@ -1,0 +1,23 @@
+using System;
+namespace Journal
+{
+    [Serializable()]
+    /// <summary>
+    /// 系统配置信息
+    /// </summary>
+    public class AdminInfo
+    {
+        /// <summary>
+        /// 软件名称
+        /// </summary>
+        public string Name { set; get; }
+        /// <summary>
+        /// 软件版本
+        /// </summary>
+        public string Version { set; get; }
+        /// <summary>
+        /// 序列号
+        /// </summary>
+        public string MacId { set; get; }
+    }
+}

@@ -134,7 +134,7 @@ namespace Journal
 				Update(journal, teller, cmd);//修改此日期记账本之后的切片日期数据
 
 				this.Update(journal, cmd, "Index", "Money");
-				this.Update(teller, cmd, "TMoney");
+				this.Update(teller, cmd, "Money", "TMoney");
 
 				TransCommit(cmd);
 			}

@@ -208,7 +208,7 @@ namespace Paway.Utils.Data
 
         private static IEnumerable<System.Reflection.PropertyInfo> Columns(Type type)
         {
-            return type.GetProperties().Where(c => c.CanWrite && (c.GetCustomAttribute<PropertyAttribute>() == null || c.GetCustomAttribute<PropertyAttribute>().Select));
+            return type.GetProperties().Where(c => c.CanWrite && (c.GetCustomAttribute<PropertyAttribute>()?.Select ?? true));
         }
 
         private static void AddParameters(DbCommand cmd, object info, IEnumerable<System.Reflection.PropertyInfo> columns)

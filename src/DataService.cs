@@ -289,7 +289,7 @@ namespace Journal
 				}
 				//批量更新
 				Update(journal, cmd, "Index");
-				Update(list, cmd, "TMoney");
+				Update(list, cmd, "TMoney", "TellerId");
 
 				TransCommit(cmd);
 			}

@@ -236,16 +236,17 @@ namespace Journal.Tests
             var service = Start();
             var journal = NewJournal(service, "2026-01-01", 100);
             NewTeller(service, "2026-01-02 10:00", 50);
+            NewTeller(service, "2026-01-03 10:00", 1, number: 7);
             journal.Money = -40;
             service.Update(journal);
-            Assert.Equal(new[] { (0, -40.0), (1, 10) }, Saved(service));
+            Assert.Equal(new[] { (0, -40.0), (1, 10), (2, 11) }, Saved(service));
             Assert.Equal(TellerType.Pay, service.Find<TellerInfo>("1=1 order by DateTime")[0].TellerType);
 
             var bare = NewJournal(service, "2026-02-01", 0, opening: false);
             NewTeller(service, "2026-02-02 10:00", 5);
             bare.Money = 60;
             service.Update(bare);
-            Assert.Equal(new[] { (0, -40.0), (1, 10), (0, 60), (1, 65) }, Saved(service));
+            Assert.Equal(new[] { (0, -40.0), (1, 10), (2, 11), (0, 60), (1, 65) }, Saved(service));
             Assert.Equal(bare.Id, service.Find<TellerInfo>("Desc = '期初余额' order by DateTime")[1].JournalId);
         }
 

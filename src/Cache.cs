@@ -145,7 +145,7 @@ namespace Journal
             {
                 return null;
             }
-            list = System.Linq.Enumerable.ToList(list.OrderByDescending(c => c.DateTime));
+            list = list.OrderByDescending(c => c.DateTime).ToList();
             return list[0];
         }
 

@@ -396,7 +396,7 @@ namespace Journal
 		{
 			string where = @"Name='{0}' and Pad='{1}'";
 			where = string.Format(where, Escape(name), Escape(pad));
-			List<UserInfo> rs = (List<UserInfo>)this.Find<UserInfo>(where);
+			var rs = this.Find<UserInfo>(where);
 			if (rs.Count == 0)
 			{
 				throw new Exception("用户名或密码错误");

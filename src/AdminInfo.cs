@@ -1,10 +1,10 @@
 using System;
 namespace Journal
 {
-    [Serializable()]
     /// <summary>
     /// 系统配置信息
     /// </summary>
+    [Serializable()]
     public class AdminInfo
     {
         /// <summary>

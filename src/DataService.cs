@@ -62,14 +62,14 @@ namespace Journal
 				string filter = string.Format("DateTime >= '{0:yyyy-MM-dd 00:00:00}'", journal.DateTime);
 				filter = string.Format("{0} and DateTime < '{1:yyyy-MM-dd HH:mm:ss}' order by DateTime desc", filter, teller.DateTime);
 				var list = this.Find<TellerInfo>(filter, cmd);
-				double temp;
+				double tMoney;
 				if (list.Count > 0)
 				{
 					if (!Config.AutoId)
 					{
 						journal.Index = list[0].TellerId;
 					}
-					temp = list[0].TMoney;
+					tMoney = list[0].TMoney;
 				}
 				else
 				{
@@ -77,7 +77,7 @@ namespace Journal
 					{
 						journal.Index = 0;
 					}
-					temp = journal.Money;
+					tMoney = journal.Money;
 				}
 				if (!Config.AutoId)
 				{
@@ -87,7 +87,7 @@ namespace Journal
 				{
 					journal.Index = teller.TellerId;
 				}
-				teller.TMoney = temp + teller.Money;
+				teller.TMoney = tMoney + teller.Money;
 				Cache.Update(teller);
 
 				Update(journal, teller, cmd);//修改此日期记账本之后的切片日期数据
@@ -251,9 +251,9 @@ namespace Journal
 			try
 			{
 				cmd = TransStart();
-				string str = AllTeller(journal, cmd);
-				str = string.Format("{0} order by DateTime", str);
-				var list = this.Find<TellerInfo>(str, cmd);
+				string filter = AllTeller(journal, cmd);
+				filter = string.Format("{0} order by DateTime", filter);
+				var list = this.Find<TellerInfo>(filter, cmd);
 				TellerInfo teller = list.FirstOrDefault(c => c.JournalId == journal.Id);
 				if (teller != null)
 				{
@@ -314,8 +314,8 @@ namespace Journal
 			try
 			{
 				cmd = TransStart();
-				string str = AllTeller(journal, cmd);
-				this.Delete<TellerInfo>(str, cmd);
+				string filter = AllTeller(journal, cmd);
+				this.Delete<TellerInfo>(filter, cmd);
 
 				TransCommit(cmd);
 			}

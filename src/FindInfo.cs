@@ -11,15 +11,15 @@ namespace Journal
             Name = "正在加载...";
         }
 
-        public FindInfo(string statu, bool custom = false)
+        public FindInfo(string status, bool custom = false)
         {
             if (custom)
             {
-                Name = statu;
+                Name = status;
             }
             else
             {
-                Name = string.Format("正在加载...{0}", statu);
+                Name = string.Format("正在加载...{0}", status);
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace Journal
 {
@@ -124,11 +125,11 @@ namespace Journal
 
     public class ReportInitMessage : MControlInfo
     {
-        public System.Collections.Generic.List<TellerInfo> List { get; private set; }
+        public List<TellerInfo> List { get; private set; }
 
-        public ReportInitMessage(System.Collections.Generic.List<TellerInfo> temp)
+        public ReportInitMessage(List<TellerInfo> list)
         {
-            List = temp;
+            List = list;
             MControlType = MControlType.ReportInit;
         }
 
